@@ -4,9 +4,28 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 
 namespace w10mu
 {
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void Editor_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key != Key.Enter) return;
+            // ToList: linking changes the document, which would break a live enumeration.
+            foreach (var paragraph in Editor.Document.Blocks.OfType<Paragraph>().ToList())
+            {
+                paragraph.EnableHyperlinks();
+            }
+        }
+    }
+
     internal static class RichEditExtensions
     {
         public static void EnableHyperlinks(this Paragraph p)
@@ -14,7 +33,7 @@ namespace w10mu
             var textRange = new TextRange(p.ContentStart, p.ContentEnd);
             // Tokens are split only on spaces, newlines and tabs, so punctuation attached to an
             // address stays part of the token.
-            var uris = textRange.Text.Split(new[] { ' ', '\n', '\t' }).ToList();
+            var uris = textRange.Text.Split(new[] { ' ', '\r', '\n', '\t' }).ToList();
 
             foreach (var uriString in uris)
             {
@@ -32,6 +51,7 @@ namespace w10mu
                      tp = tp.GetNextContextPosition(LogicalDirection.Forward))
                 {
                     if (tp.GetPointerContext(LogicalDirection.Forward) != TextPointerContext.Text) continue;
+                    if (tp.Parent is Run run && run.Parent is Hyperlink) continue;
                     // The search covers one text run at a time, so an address split across
                     // differently formatted runs is not found.
                     var index = tp.GetTextInRun(LogicalDirection.Forward).IndexOf(uriString);
@@ -41,8 +61,8 @@ namespace w10mu
                         var end = start.GetPositionAtOffset(uriString.Length);
                         var link = new Hyperlink(start, end) { NavigateUri = uri };
                         link.RequestNavigate += (sender, args) => Process.Start(args.Uri.ToString());
-                        // Only the first occurrence is linked, because creating the Hyperlink
-                        // changes the content this pointer walks.
+                        // Each token links the next occurrence not yet linked; the walk stops here
+                        // because creating the Hyperlink changes the content this pointer walks.
                         break;
                     }
                 }
