@@ -47,7 +47,7 @@ namespace w10mu
                     uri = new Uri("http://" + uriString, UriKind.Absolute);
                 }
 
-                for (TextPointer tp = p.ContentStart; tp != null;
+                for (TextPointer tp = p.ContentStart; tp != null && tp.CompareTo(p.ContentEnd) < 0;
                      tp = tp.GetNextContextPosition(LogicalDirection.Forward))
                 {
                     if (tp.GetPointerContext(LogicalDirection.Forward) != TextPointerContext.Text) continue;
